@@ -22,7 +22,6 @@ namespace ValueDmainDDNSClientService
             // 
             // ServerTimer
             // 
-            this.ServerTimer.Enabled = true;
             this.ServerTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.ServerTimer_Elapsed);
             // 
             // Service1
