@@ -46,6 +46,7 @@ public class ServiceTests : IDisposable
     public void CheckUpdatesAnOldRecordAndThenFindsNothingToUpdate()
     {
         Start("secret", StartProvider());
+        Assert.True(Service.TimerEnabled());
 
         Service.Call("ServerTimer_Elapsed", null, null);
         Service.Call("ServerTimer_Elapsed", null, null);
