@@ -91,7 +91,16 @@ namespace ValueDmainDDNSClientService
             req.Credentials = CredentialCache.DefaultCredentials;
             req.Timeout = 10000;
 
-            HttpWebResponse wr = (HttpWebResponse)req.GetResponse();
+            HttpWebResponse wr;
+            try
+            {
+                wr = (HttpWebResponse)req.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                // An error status is thrown as a WebException; its response still carries the status.
+                wr = (HttpWebResponse)ex.Response;
+            }
 
             string res_str = "";
             if (wr.StatusCode == HttpStatusCode.OK)
@@ -143,9 +152,9 @@ namespace ValueDmainDDNSClientService
                 CustomEventLog.WriteEntry("登録されているIPアドレスとグローバルIPが異なります。", EventLogEntryType.Information);
 
                 string html = GetHTTPStatus(ConfigurationManager.AppSettings["ValueDmain BaseURL"]
-                    + "?d=" + ConfigurationManager.AppSettings["Domain Name"]
-                    + "&p=" + ConfigurationManager.AppSettings["Password"]
-                    + "&h=" + ConfigurationManager.AppSettings["Host Name"]
+                    + "?d=" + Uri.EscapeDataString(ConfigurationManager.AppSettings["Domain Name"])
+                    + "&p=" + Uri.EscapeDataString(ConfigurationManager.AppSettings["Password"])
+                    + "&h=" + Uri.EscapeDataString(ConfigurationManager.AppSettings["Host Name"])
                     + "&i=" + IP);
 
                 // Codes 0 to 5 and 9 are result codes from the provider. Anything else, including

@@ -15,6 +15,8 @@ using Xunit;
 public class ServiceTests : IDisposable
 {
     private const string HostsFile = "/etc/hosts";
+    // Characters that a query string reserves must reach the provider as they are.
+    private const string Password = "se+cret#1";
     private readonly string TempDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
     private readonly string Hosts = File.ReadAllText(HostsFile);
     private Process Provider;
@@ -45,7 +47,7 @@ public class ServiceTests : IDisposable
     [Fact]
     public void CheckUpdatesAnOldRecordAndThenFindsNothingToUpdate()
     {
-        Start("secret", StartProvider());
+        Start(Password, StartProvider(HostsFile));
         Assert.True(Service.TimerEnabled());
 
         Service.Call("ServerTimer_Elapsed", null, null);
@@ -60,7 +62,7 @@ public class ServiceTests : IDisposable
     [Fact]
     public void CheckWithAWrongPasswordLogsTheWarning()
     {
-        Start("wrong", StartProvider());
+        Start("wrong", StartProvider(HostsFile));
 
         Service.Call("ServerTimer_Elapsed", null, null);
 
@@ -70,9 +72,23 @@ public class ServiceTests : IDisposable
         Assert.Equal(EventLogEntryType.Warning, new EventLog("Application").Entries.Cast<EventLogEntry>().Last().EntryType);
     }
 
-    // Starts the provider stand-in for example.test with the password "secret", and puts an old
-    // record for home.example.test into the hosts file.
-    private string StartProvider()
+    [Fact]
+    public void CheckLogsAnErrorStatusFromTheProvider()
+    {
+        // The provider can't write the record there, and answers status 500.
+        Start(Password, StartProvider(Path.Combine(TempDir, "missing", "hosts")));
+
+        Service.Call("ServerTimer_Elapsed", null, null);
+
+        Assert.Equal(new[] {
+            "登録されているIPアドレスとグローバルIPが異なります。",
+            "予期せぬエラーが発生しました。[InternalServerError]",
+            "予期せぬエラーが発生しました。[]" }, Messages());
+    }
+
+    // Starts the provider stand-in for example.test with the password, writing its records to
+    // recordsFile, and puts an old record for home.example.test into the hosts file.
+    private string StartProvider(string recordsFile)
     {
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
@@ -80,7 +96,7 @@ public class ServiceTests : IDisposable
         free.Stop();
 
         string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DdnsProvider.exe");
-        Provider = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " example.test secret") { UseShellExecute = false, RedirectStandardOutput = true });
+        Provider = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " example.test \"" + Password + "\" \"" + recordsFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
         Provider.StandardOutput.ReadLine();
         File.AppendAllText(HostsFile, "\n127.0.0.2 home.example.test\n");
         return "http://127.0.0.1:" + port + "/";

@@ -1,9 +1,9 @@
 // Stand-in for the DDNS provider's update server, which can't be reached here. It serves on
 // loopback the two requests the service sends: "?ip" answers the client's address as plain text,
 // and "?d=&p=&h=&i=" checks its parameters and answers a result code (0 updated, 1 a parameter
-// missing, 2 another domain, 3 not an IP address, 4 wrong password). In place of the provider's
-// DNS, an update writes or replaces the line for h.d in the hosts file, which the service's
-// local lookup reads.
+// missing, 2 another domain, 3 not an IP address, 4 wrong password), or status 500 where the hosts
+// file can't be written. In place of the provider's DNS, an update writes or replaces the line for
+// h.d in the hosts file, which the service's local lookup reads.
 // Usage: mono DdnsProvider.exe PORT DOMAIN PASSWORD [HOSTS_FILE, /etc/hosts by default]
 using System;
 using System.IO;
@@ -34,7 +34,16 @@ namespace DdnsProvider
                 }
                 else
                 {
-                    answer = Update(request.QueryString["d"], request.QueryString["p"], request.QueryString["h"], request.QueryString["i"], args[1], args[2], hostsFile);
+                    try
+                    {
+                        answer = Update(request.QueryString["d"], request.QueryString["p"], request.QueryString["h"], request.QueryString["i"], args[1], args[2], hostsFile);
+                    }
+                    catch (IOException e)
+                    {
+                        // The hosts file can't be written: the server fails the request.
+                        context.Response.StatusCode = 500;
+                        answer = e.Message;
+                    }
                 }
                 Console.WriteLine(request.Url.PathAndQuery + " -> " + answer);
 
